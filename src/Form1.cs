@@ -350,9 +350,9 @@ namespace Comic2PSP
 			if( dlg.ShowDialog() == DialogResult.OK )
 			{
 				tbSource.Text = dlg.SelectedPath;
-				if(tbSource.Text[tbSource.Text.Length-1] != '\\')
+				if(tbSource.Text[tbSource.Text.Length-1] != Path.DirectorySeparatorChar)
 				{
-					tbSource.Text += "\\";
+					tbSource.Text += Path.DirectorySeparatorChar;
 					tbTarget.Text = tbSource.Text;
 				}
 			}
@@ -370,9 +370,9 @@ namespace Comic2PSP
 			if( dlg.ShowDialog() == DialogResult.OK )
 			{
 				tbTarget.Text = dlg.SelectedPath;
-				if(tbTarget.Text[tbTarget.Text.Length-1] != '\\')
+				if(tbTarget.Text[tbTarget.Text.Length-1] != Path.DirectorySeparatorChar)
 				{
-					tbTarget.Text += "\\";
+					tbTarget.Text += Path.DirectorySeparatorChar;
 				}
 			}
 		}
@@ -422,6 +422,8 @@ namespace Comic2PSP
 		private void GetFileList(FileSystemInfo[] FSInfo, string strSourceDir, string strTargetDir)
 		{
 			int iListNumber = 1;
+			//按文件名排序，文件系统给出的顺序不一定有序
+			Array.Sort(FSInfo, (a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
 			foreach(FileSystemInfo FsInfo in FSInfo)
 			{
 				#region 是否包含子目录
@@ -446,8 +448,8 @@ namespace Comic2PSP
 
 					if (IsRightTypeFile)
 					{
-						int slashindex = FileNameAndPath.LastIndexOf("\\");
-						string strFilePath = FileNameAndPath.Substring(0, slashindex) + "\\";
+						int slashindex = FileNameAndPath.LastIndexOf(Path.DirectorySeparatorChar);
+						string strFilePath = FileNameAndPath.Substring(0, slashindex) + Path.DirectorySeparatorChar;
 
 						SourceFiles.Add(subdir.FullName);
 						if ( frmSF.bReName )
@@ -811,7 +813,7 @@ namespace Comic2PSP
 
 		private void btnUp_Click(object sender, System.EventArgs e)
 		{
-			foreach(int index in lbFileList.SelectedIndices)
+			foreach(int index in new System.Collections.ArrayList(lbFileList.SelectedIndices))
 			{
 				if(index==0) return;
 
@@ -1042,7 +1044,7 @@ namespace Comic2PSP
                 str = "正在打包" + CurrentTargetDir + "......";
                 (sender as BackgroundWorker).ReportProgress(1000, str);
                 RarPath = Directory.GetParent(CurrentTargetDir).Parent.FullName;
-                int beginIndex = CurrentTargetDir.Substring(0, CurrentTargetDir.Length - 2).LastIndexOf('\\');
+                int beginIndex = CurrentTargetDir.Substring(0, CurrentTargetDir.Length - 2).LastIndexOf(Path.DirectorySeparatorChar);
                 Rarname = CurrentTargetDir.Substring(beginIndex + 1, CurrentTargetDir.Length - 2 - beginIndex);
                 AfterRAR = this.RAR(CurrentTargetDir, RarPath, Rarname, FileList);
                 if (AfterRAR)
@@ -1120,7 +1122,7 @@ namespace Comic2PSP
                 #endregion
 
                 #region 必须是jpg文件，临时文件
-                using (StreamWriter sr = File.CreateText(rarPath + "\\copyright.txt"))
+                using (StreamWriter sr = File.CreateText(rarPath + Path.DirectorySeparatorChar + "copyright.txt"))
                 {
                     sr.WriteLine("PSP Comic Converter");
                 }
@@ -1143,7 +1145,7 @@ namespace Comic2PSP
                 }
                 pro.Close();
                 #endregion
-                File.Delete(rarPath + "\\copyright.txt");
+                File.Delete(rarPath + Path.DirectorySeparatorChar + "copyright.txt");
             }
             catch (Exception e)
             {
