@@ -919,7 +919,6 @@ namespace Comic2PSP
                 #region 生成文件list
                 if (frmSF.bPack)
                 {
-                    FileList += " \"-n" + strTargetFile + "\"";
                     if (CurrentTargetDir == "")
                         CurrentTargetDir = strTargetFile.Replace(Path.GetFileName(strTargetFile), "");
 
@@ -941,8 +940,10 @@ namespace Comic2PSP
                         }
                         (sender as BackgroundWorker).ReportProgress(2000, str);
                         FileList = "";
+                        CurrentTargetDir = strTargetFile.Replace(Path.GetFileName(strTargetFile), "");
                     }
                     #endregion
+                    FileList += " \"-n" + strTargetFile + "\"";
                 }
                 #endregion
                 #region 转换
