@@ -617,11 +617,13 @@ namespace Comic2PSP
 							break;
 						case 270:
 							sourceImg.RotateFlip(RotateFlipType.Rotate90FlipNone);
-                            srcRight = new Rectangle(0, 0, oHeight, iWidth);
+                            srcLeft = new Rectangle(0, 0, oHeight, iWidth);
                             desRec = new Rectangle(0, iSourWidth/2 - 1, iSourHeight, iSourWidth/2);
 							break;
 						case 180:
-							sourceImg.RotateFlip(RotateFlipType.RotateNoneFlipNone);
+							sourceImg.RotateFlip(RotateFlipType.Rotate180FlipNone);
+							srcLeft = new Rectangle(0, 0, iWidth, oHeight);
+							desRec = new Rectangle(0, 0, iSourWidth/2, iSourHeight);
 							break;
 					}
                     outputImage = new Bitmap(sourceImg, srcLeft.Width, srcLeft.Height);
@@ -651,6 +653,7 @@ namespace Comic2PSP
                             desRec = new Rectangle(0, 0, iSourHeight, iSourWidth/2);
 							break;
 						case 180:
+							desRec = new Rectangle(iSourWidth/2 - 1, 0, iSourWidth/2, iSourHeight);
 							break;
 					}
                     outputImage = new Bitmap(sourceImg, srcLeft.Width, srcLeft.Height);
@@ -681,16 +684,18 @@ namespace Comic2PSP
 							break;
 						case 270:
 							sourceImg.RotateFlip(RotateFlipType.Rotate90FlipNone);
-							srcLeft = new Rectangle(0, 0, oHeight, iWidth);
+							srcRight = new Rectangle(0, 0, oHeight, iWidth);
 							desRec = new Rectangle(0, 0, iSourHeight, iSourWidth/2);
 							break;
 						case 180:
 							sourceImg.RotateFlip(RotateFlipType.Rotate180FlipNone);
+							srcRight = new Rectangle(0, 0, iWidth, oHeight);
+							desRec = new Rectangle(iSourWidth/2 - 1, 0, iSourWidth/2, iSourHeight);
 							break;
 					}
                     outputImage = new Bitmap(sourceImg, srcRight.Width, srcRight.Height);
 					gg = Graphics.FromImage(outputImage);
-					gg.DrawImage(sourceImg, desRec, srcRight, GraphicsUnit.Pixel);
+					gg.DrawImage(sourceImg, srcRight, desRec, GraphicsUnit.Pixel);
 					SaveImage(outputImage, strTargetFile);
 				}
 				else
@@ -710,15 +715,17 @@ namespace Comic2PSP
 							desRec = new Rectangle(0, 0, iSourHeight, iSourWidth/2);
 							break;
 						case 270:
-                            srcRight = new Rectangle(0, 0, oHeight, iWidth);
+                            srcLeft = new Rectangle(0, 0, oHeight, iWidth);
 							desRec = new Rectangle(0, iSourWidth/2 - 1, iSourHeight, iSourWidth/2);
 							break;
 						case 180:
+							srcLeft = new Rectangle(0, 0, iWidth, oHeight);
+							desRec = new Rectangle(0, 0, iSourWidth/2, iSourHeight);
 							break;
 					}
 					outputImage = new Bitmap(sourceImg, srcLeft.Width, srcLeft.Height);
 					gg = Graphics.FromImage(outputImage);
-					gg.DrawImage(sourceImg, desRec, srcLeft, GraphicsUnit.Pixel);
+					gg.DrawImage(sourceImg, srcLeft, desRec, GraphicsUnit.Pixel);
 					SaveImage(outputImage, strTargetFile.Insert(strTargetFile.LastIndexOf('.'), "d"));
 					gg.Dispose();
 				}
