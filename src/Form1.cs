@@ -403,7 +403,7 @@ namespace Comic2PSP
 
 			CtrlStatus(false);
 			Begin_Converter();
-			CtrlStatus(true);
+			CtrlStatus(!backgroundWorker1.IsBusy);
 		}
 		#region 列出文件列表.2.0
 		/// <summary>
@@ -832,6 +832,13 @@ namespace Comic2PSP
 				selsourceitem = this.SourceFiles[index];
 				this.SourceFiles[index] = this.SourceFiles[index-1];
 				this.SourceFiles[index-1] = selsourceitem;
+				//不改名时目标文件名随源文件
+				if (!frmSF.bReName)
+				{
+					string seltargetitem = this.TargetFiles[index];
+					this.TargetFiles[index] = this.TargetFiles[index-1];
+					this.TargetFiles[index-1] = seltargetitem;
+				}
 
 				this.lbFileList.SetSelected(index-1, true);
 				this.lbFileList.SetSelected(index, false);
@@ -852,6 +859,12 @@ namespace Comic2PSP
 				string selsourceitem = SourceFiles[iSelectedItemIndex];
 				SourceFiles[iSelectedItemIndex] = this.SourceFiles[iSelectedItemIndex + 1];
 				SourceFiles[iSelectedItemIndex + 1] = selsourceitem;
+				if (!frmSF.bReName)
+				{
+					string seltargetitem = TargetFiles[iSelectedItemIndex];
+					TargetFiles[iSelectedItemIndex] = TargetFiles[iSelectedItemIndex + 1];
+					TargetFiles[iSelectedItemIndex + 1] = seltargetitem;
+				}
 
 				lbFileList.SetSelected(iSelectedItemIndex + 1, true);
 				lbFileList.SetSelected(iSelectedItemIndex, false);
@@ -867,6 +880,8 @@ namespace Comic2PSP
 			btnDelSelected.Enabled = status;
 			button1.Enabled = status;
 			btnSettings.Enabled = status;
+			btnUp.Enabled = status;
+			btnDown.Enabled = status;
 		}
 
 		private void SaveImage(Bitmap bmp, string strFileName)
@@ -874,7 +889,7 @@ namespace Comic2PSP
 			if(File.Exists(strFileName) && !bWriteOver)
 			{
 				MessageBox.Show(this, "当前选定的目标目录已经有同名文件，请选择其它目录。", "文件重名", MessageBoxButtons.OK, MessageBoxIcon.Stop);
-				return;
+				throw new IOException(string.Format("文件{0}已存在！", strFileName));
 			}
 			//参考：
 			//http://msdn.microsoft.com/netframework/programming/classlibraries/gdi/serialize.aspx#QualityGif
@@ -960,8 +975,8 @@ namespace Comic2PSP
                 {
                     if (bDelSource && (strSourceFile != strTargetFile))
                         File.Move(strSourceFile, strTargetFile);
-                    else
-                        File.Copy(strSourceFile, strTargetFile, false);
+                    else if (strSourceFile != strTargetFile)
+                        File.Copy(strSourceFile, strTargetFile, bWriteOver);
                 }
                 else
                 {
@@ -991,7 +1006,7 @@ namespace Comic2PSP
                             {
                                 procSinglePage(strSourceFile, strTargetFile, false);
                             }
-                            else
+                            else if (strSourceFile != strTargetFile)
                             {
                                 File.Copy(strSourceFile, strTargetFile, bWriteOver);
                             }
@@ -1018,7 +1033,7 @@ namespace Comic2PSP
                             {
                                 procSinglePage(strSourceFile, strTargetFile, false);
                             }
-                            else
+                            else if (strSourceFile != strTargetFile)
                             {
                                 File.Copy(strSourceFile, strTargetFile, bWriteOver);
                             }
@@ -1030,7 +1045,7 @@ namespace Comic2PSP
                         }
                     }
                     //删除源文件
-                    if (bDelSource)
+                    if (bDelSource && (strSourceFile != strTargetFile))
                     {
                         File.Delete(strSourceFile);
                     }
@@ -1086,7 +1101,10 @@ namespace Comic2PSP
 
         private void backgroundWorker1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (progressBar1.Value > 0)
+            CtrlStatus(true);
+            if (e.Error != null)
+                MessageBox.Show(this, "转换中止！" + Environment.NewLine + e.Error.Message, "信息", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+            else if (progressBar1.Value > 0)
             {
                 progressBar1.Value = 100;
                 MessageBox.Show(this, "转换完成！", "完成", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -1147,7 +1165,7 @@ namespace Comic2PSP
                 pro.StartInfo = StartInfo;
                 pro.Start();
                 pro.WaitForExit();
-                if (pro.HasExited)
+                if (pro.ExitCode == 0)
                 {
                     result = true;
                 }

@@ -67,7 +67,7 @@ namespace Comic2PSP.Tests
 
 		private bool Said(string strMessage)
 		{
-			lock (messages) return messages.Contains(strMessage);
+			lock (messages) return messages.Any(m => m.StartsWith(strMessage));
 		}
 
 		private void Click(string strButton)
@@ -113,16 +113,19 @@ namespace Comic2PSP.Tests
 			Click("button1");
 		}
 
-		private void ConvertAndWait()
+		//转换中按钮不可用，转换结束后可用；再看结束时的消息
+		private void ConvertAndWait(string strEnd = "转换完成！")
 		{
 			Click("btnConvert");
+			Assert.False(Get<Button>(form, "btnUp").Enabled);
 			DateTime end = DateTime.Now.AddSeconds(60);
-			while (!Said("转换完成！") && DateTime.Now < end)
+			while (!Get<Button>(form, "btnConvert").Enabled && DateTime.Now < end)
 			{
 				Application.DoEvents();
 				Thread.Sleep(10);
 			}
-			Assert.True(Said("转换完成！"));
+			if (strEnd != null)
+				Assert.True(Said(strEnd));
 		}
 
 		//尺寸、中心的颜色(哪一半)、黑带在哪一边
@@ -220,6 +223,12 @@ namespace Comic2PSP.Tests
 			Assert.Empty(lbFileList.Items);
 			Assert.Empty(SourceFiles);
 			Assert.Empty(Get<List<string>>(form, "_targetfiles"));
+
+			//不改名时目标文件随源文件移动
+			Check("chkReName", false);
+			Click("button1");
+			edit("btnUp", 1, "2134");
+			Assert.Equal(SourceFiles, Get<List<string>>(form, "_targetfiles"));
 		}
 
 		[Fact]
@@ -247,7 +256,7 @@ namespace Comic2PSP.Tests
 		}
 
 		[Fact]
-		public void Pack_WithoutRarPath_ShowsMessageAndFails()
+		public void Pack_WithoutOrFailingRar_ReportsFailure()
 		{
 			Page("src/a.png", 30, 40);
 			Check("chkPack", true);
@@ -255,6 +264,12 @@ namespace Comic2PSP.Tests
 			ConvertAndWait();
 
 			Assert.True(Said("未能正确获取WINRAR可执行文件路径。"));
+			Assert.EndsWith("打包失败，请手动操作。", (string)Get<ListBox>(form, "lbStatus").Items.Cast<object>().Last());
+
+			//打包程序出错退出
+			Get<TextBox>(frmSF, "tbRarPath").Text = "/bin/false";
+			Check("chkWriteOver", true);
+			ConvertAndWait();
 			Assert.EndsWith("打包失败，请手动操作。", (string)Get<ListBox>(form, "lbStatus").Items.Cast<object>().Last());
 		}
 
@@ -337,6 +352,41 @@ namespace Comic2PSP.Tests
 			Assert.False(Get<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy);
 			Assert.Equal(new[] { Dir("dst/00000001.jpg") }, Directory.GetFiles(Dir("dst")));
 			Assert.Equal("old", File.ReadAllText(Dir("dst/00000001.jpg")));
+
+			//双页的后半页已存在：中止，不报完成，源文件留下
+			File.Delete(Dir("dst/00000001.jpg"));
+			File.WriteAllText(Dir("dst/00000001d.jpg"), "old");
+			Get<RadioButton>(frmSF, "rbDoublePage").Checked = true;
+			Check("chkDelSource", true);
+			ConvertAndWait("转换中止！");
+			Assert.False(Said("转换完成！"));
+			Assert.True(File.Exists(Dir("src/a.png")));
+			Assert.Equal("old", File.ReadAllText(Dir("dst/00000001d.jpg")));
+		}
+
+		[Fact]
+		public void Convert_WriteOver_ReplacesTargetAndConvertsInPlace()
+		{
+			Page("src/a.png", 300, 400);
+			Directory.CreateDirectory(Dir("dst"));
+			File.WriteAllText(Dir("dst/00000001.jpg"), "old");
+			Get<RadioButton>(frmSF, "rbSinglePage").Checked = true;
+			Check("chkWriteOver", true);
+			Check("chkResize", false);
+			ReadList("src", "dst");
+			ConvertAndWait(null);
+			Assert.Equal(File.ReadAllBytes(Dir("src/a.png")), File.ReadAllBytes(Dir("dst/00000001.jpg")));
+
+			//不改名、目标目录就是来源目录
+			Check("chkReName", false);
+			ReadList("src", "src");
+			ConvertAndWait(null);
+			Check("chkResize", true);
+			Check("chkDelSource", true);
+			ReadList("src", "src");
+			ConvertAndWait();
+			Assert.False(Said("转换中止！"));
+			Assert.Equal("a.png 480x640", Outputs("src"));
 		}
 	}
 }
