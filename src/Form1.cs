@@ -27,7 +27,7 @@ namespace Comic2PSP
 		private System.Windows.Forms.Button btnDelSelected;
 		private System.Windows.Forms.Button btnDelAll;
 		private System.Windows.Forms.Button btnSettings;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button btnReadList;
 		private System.Windows.Forms.Button btnUp;
 		private System.Windows.Forms.Button btnDown;
         private BackgroundWorker backgroundWorker1;
@@ -74,7 +74,7 @@ namespace Comic2PSP
             this.btnDelSelected = new System.Windows.Forms.Button();
             this.btnDelAll = new System.Windows.Forms.Button();
             this.btnSettings = new System.Windows.Forms.Button();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnReadList = new System.Windows.Forms.Button();
             this.btnUp = new System.Windows.Forms.Button();
             this.btnDown = new System.Windows.Forms.Button();
             this.backgroundWorker1 = new System.ComponentModel.BackgroundWorker();
@@ -187,14 +187,14 @@ namespace Comic2PSP
             this.btnSettings.Text = "参数设置(&S)";
             this.btnSettings.Click += new System.EventHandler(this.btnSettings_Click);
             // 
-            // button1
+            // btnReadList
             // 
-            this.button1.Location = new System.Drawing.Point(356, 69);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(128, 23);
-            this.button1.TabIndex = 42;
-            this.button1.Text = "读出文件列表(&L)";
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnReadList.Location = new System.Drawing.Point(356, 69);
+            this.btnReadList.Name = "btnReadList";
+            this.btnReadList.Size = new System.Drawing.Size(128, 23);
+            this.btnReadList.TabIndex = 42;
+            this.btnReadList.Text = "读出文件列表(&L)";
+            this.btnReadList.Click += new System.EventHandler(this.btnReadList_Click);
             // 
             // btnUp
             // 
@@ -240,7 +240,7 @@ namespace Comic2PSP
             this.Controls.Add(this.btnUp);
             this.Controls.Add(this.btnSettings);
             this.Controls.Add(this.btnDelAll);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnReadList);
             this.Controls.Add(this.btnDelSelected);
             this.Controls.Add(this.lbFileList);
             this.Controls.Add(this.btnAbout);
@@ -442,20 +442,20 @@ namespace Comic2PSP
 				#region 由FileSystemInfo文件列表获取完整文件名和相对路径
 				if (FsInfo is FileInfo)
 				{
-					FileInfo subdir = (FileInfo)FsInfo;
-					string FileNameAndPath = strTargetDir + subdir.FullName.Replace(strSourceDir, "");
-					bool IsRightTypeFile = this.ValiFileType(subdir.Extension.ToLower());
+					FileInfo subfile = (FileInfo)FsInfo;
+					string FileNameAndPath = strTargetDir + subfile.FullName.Replace(strSourceDir, "");
+					bool IsRightTypeFile = this.ValiFileType(subfile.Extension.ToLower());
 
 					if (IsRightTypeFile)
 					{
 						int slashindex = FileNameAndPath.LastIndexOf(Path.DirectorySeparatorChar);
 						string strFilePath = FileNameAndPath.Substring(0, slashindex) + Path.DirectorySeparatorChar;
 
-						SourceFiles.Add(subdir.FullName);
+						SourceFiles.Add(subfile.FullName);
 						if ( frmSF.bReName )
 							TargetFiles.Add(strFilePath + GetLength8String( iListNumber ) + ".jpg");
 						else
-							TargetFiles.Add(strFilePath + subdir.Name);
+							TargetFiles.Add(strFilePath + subfile.Name);
 						iListNumber++;
 					}
 				}
@@ -514,10 +514,10 @@ namespace Comic2PSP
 				}
 				#endregion
 			}
-			List<string>[] bla = new List<string>[2];
-			bla[0] = SourceFiles;
-			bla[1] = TargetFiles;
-			backgroundWorker1.RunWorkerAsync(bla);
+			List<string>[] arrStrList = new List<string>[2];
+			arrStrList[0] = SourceFiles;
+			arrStrList[1] = TargetFiles;
+			backgroundWorker1.RunWorkerAsync(arrStrList);
 		}
 
 		/// <summary>
@@ -582,7 +582,7 @@ namespace Comic2PSP
 			Image sourceImg = Image.FromFile(strSourceFile);
 			int iSourWidth = sourceImg.Width;
 			int iSourHeight = sourceImg.Height;
-			int num = iSourWidth / 2 + 1;
+			int iRightHalfX = iSourWidth / 2 + 1;
 			int iWidth, oHeight;
 			//判断是缩放还是保留原始,计算输出图像的分辨率
 			if (!bResize)
@@ -596,7 +596,7 @@ namespace Comic2PSP
 				oHeight = iSourHeight * (iZoomWidth * 2) / iSourWidth;
 			}
 			Rectangle srcRight = new Rectangle(0, 0, iSourWidth / 2, iSourHeight);
-			Rectangle srcLeft = new Rectangle(num, 0, iSourWidth / 2, iSourHeight);
+			Rectangle srcLeft = new Rectangle(iRightHalfX, 0, iSourWidth / 2, iSourHeight);
             Rectangle desRec = new Rectangle(0, 0, iWidth, oHeight);
 			#endregion
 
@@ -750,7 +750,7 @@ namespace Comic2PSP
 			frmSF.Show(this);
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void btnReadList_Click(object sender, System.EventArgs e)
 		{
 			#region 检测
 			if (tbSource.Text.Length == 0)
@@ -878,7 +878,7 @@ namespace Comic2PSP
 			btnTarget.Enabled = status;
 			btnDelAll.Enabled = status;
 			btnDelSelected.Enabled = status;
-			button1.Enabled = status;
+			btnReadList.Enabled = status;
 			btnSettings.Enabled = status;
 			btnUp.Enabled = status;
 			btnDown.Enabled = status;

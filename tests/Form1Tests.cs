@@ -110,7 +110,7 @@ namespace Comic2PSP.Tests
 				Get<TextBox>(form, "tbTarget").Text = Dir(strTarget);
 				Click("btnTarget");
 			}
-			Click("button1");
+			Click("btnReadList");
 		}
 
 		//转换中按钮不可用，转换结束后可用；再看结束时的消息
@@ -177,7 +177,7 @@ namespace Comic2PSP.Tests
 		[Fact]
 		public void ReadFileList_NameOrderOnlyImagesNumberedPerFolder()
 		{
-			Click("button1");
+			Click("btnReadList");
 			Assert.True(Said("请选择来源目录."));
 			Assert.Empty(Get<ListBox>(form, "lbFileList").Items);
 
@@ -226,7 +226,7 @@ namespace Comic2PSP.Tests
 
 			//不改名时目标文件随源文件移动
 			Check("chkReName", false);
-			Click("button1");
+			Click("btnReadList");
 			edit("btnUp", 1, "2134");
 			Assert.Equal(SourceFiles, Get<List<string>>(form, "_targetfiles"));
 		}
