@@ -535,8 +535,7 @@ namespace Comic2PSP
 				iWidth = iZoomWidth * 2; //双页余留方式为单页宽度而不是单页的1/2
 			
 			int iHeight = sourceImg.Height * iWidth / sourceImg.Width;
-			int iNewWidth = iWidth;
-            Rectangle WorkingRectangle = new Rectangle(0, 0, iNewWidth, iHeight);
+            Rectangle WorkingRectangle = new Rectangle(0, 0, iWidth, iHeight);
 			
 			#region 图片效果
 			if (frmSF.iScale > 0)
@@ -545,11 +544,11 @@ namespace Comic2PSP
 				{
 					case 90:
 						sourceImg.RotateFlip(RotateFlipType.Rotate270FlipNone);
-						WorkingRectangle = new Rectangle(0, 0, iHeight, iNewWidth);
+						WorkingRectangle = new Rectangle(0, 0, iHeight, iWidth);
 						break;
 					case 270:
 						sourceImg.RotateFlip(RotateFlipType.Rotate90FlipNone);
-						WorkingRectangle = new Rectangle(0, 0, iHeight, iNewWidth);
+						WorkingRectangle = new Rectangle(0, 0, iHeight, iWidth);
 						break;
 					case 180:
 						sourceImg.RotateFlip(RotateFlipType.Rotate180FlipNone);
@@ -567,7 +566,6 @@ namespace Comic2PSP
 			#region 释放资源
 			sourceImg.Dispose();
 			targetImg.Dispose();
-			sourceImg.Dispose();
 			#endregion
 		}
 
@@ -607,8 +605,7 @@ namespace Comic2PSP
 			{
 				if (frmSF.iScale > 0)
 				{
-					int CurScale = frmSF.iScale;
-					switch(CurScale)
+					switch(frmSF.iScale)
 					{
 						case 90:
 							sourceImg.RotateFlip(RotateFlipType.Rotate270FlipNone);
@@ -641,8 +638,7 @@ namespace Comic2PSP
 
 				if (frmSF.iScale > 0)
 				{
-					int CurScale = frmSF.iScale;
-					switch(CurScale)
+					switch(frmSF.iScale)
 					{
 						case 90:
                             srcLeft = new Rectangle(0, 0, oHeight, iWidth);
@@ -674,8 +670,7 @@ namespace Comic2PSP
 			{
 				if (frmSF.iScale > 0)
 				{
-					int CurScale = frmSF.iScale;
-					switch(CurScale)
+					switch(frmSF.iScale)
 					{
 						case 90:
                             sourceImg.RotateFlip(RotateFlipType.Rotate270FlipNone);
@@ -829,7 +824,6 @@ namespace Comic2PSP
 				lbFileList.Items[index-1] = selItem;
 
 				string selsourceitem = this.SourceFiles[index];
-				selsourceitem = this.SourceFiles[index];
 				this.SourceFiles[index] = this.SourceFiles[index-1];
 				this.SourceFiles[index-1] = selsourceitem;
 				//不改名时目标文件名随源文件
@@ -925,8 +919,8 @@ namespace Comic2PSP
         private void backgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
         {
             List<string>[] arrStrList = (List<string>[])e.Argument;
-            List<string> _currentSourceFiles = (List<string>)arrStrList.GetValue(0);
-            List<string> _currentTargetFiles = (List<string>)arrStrList.GetValue(1);
+            List<string> _currentSourceFiles = arrStrList[0];
+            List<string> _currentTargetFiles = arrStrList[1];
             string CurrentTargetDir = "";
             string RarPath, Rarname;
             string FileList = "";
